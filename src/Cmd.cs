@@ -275,8 +275,9 @@ namespace MyOEM
                 string value = myItem.Equals("/t") ? "0" : Value(item);
                 if (myItem.StartsWith("/ss:") && Number(value, 0, int.MaxValue) >= 0)
                 {
-                    SetValue(HKCU, DESKTOP_KEY, "ScreenSaveTimeOut", Number(value, 0, int.MaxValue).ToString());
-                    SetValue(HKCU, DESKTOP_KEY, "ScreenSaveActive", Number(value, 0, int.MaxValue) == 0 ? "0" : "1");
+                    int seconds = Number(value, 0, int.MaxValue);
+                    SetValue(HKCU, DESKTOP_KEY, "ScreenSaveTimeOut", seconds.ToString());
+                    SetValue(HKCU, DESKTOP_KEY, "ScreenSaveActive", seconds == 0 ? "0" : "1");
                 }
                 else if (myItem.StartsWith("/t") && Number(value, 0, 1) >= 0)
                 { SetValue(HKCU, ADVANCED_KEY, "ShowTaskViewButton", Number(value, 0, 1)); }
