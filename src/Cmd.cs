@@ -57,10 +57,9 @@ namespace MyOEM
             return int.TryParse(value, out number) && number >= min && number <= max ? number : -1;
         }
 
-        /// <summary>创建子键后写入注册表值（int 为 DWord，其余为 String）</summary>
+        /// <summary>写入注册表值（int 为 DWord，其余为 String）</summary>
         private static void SetValue(RegistryKey root, string subkey, string name, object value)
         {
-            RegistryControl.CreateRegistrySubkey(root, subkey);
             if (value is int) { RegistryControl.SetRegistryDWord(root, subkey, name, (int)value); }
             else { RegistryControl.SetRegistryString(root, subkey, name, (string)value); }
         }
@@ -127,7 +126,7 @@ namespace MyOEM
                         if (!ServiceControl.UnInstallService(name)) { Program.ShowConsoleInfo("ManagementWindowsService", null, "Fail to delete " + name); }
                     }
                     else if (action.Length > 0) { ServiceControl.OperationService(name, values[1], action); }
-                    else { Run("ManagementWindowsService", Utils.SC, "config", name, "start=" + values[1]); }
+                    else { Run("ManagementWindowsService", Utils.SC, "config", name, "start= " + values[1]); }
                 }
             }
             catch (Exception ex) { Program.ShowConsoleInfo("ManagementWindowsService", ex); }
@@ -379,12 +378,7 @@ namespace MyOEM
                 else if (myItem.StartsWith("/ieh:"))
                 { SetValue(HKCU, IE_MAIN_KEY, "Start Page", Value(item)); }
                 else
-                {
-                    // RunMainThreadCode 写入时需要子键已存在
-                    RegistryControl.CreateRegistrySubkey(HKCU, IE_MAIN_KEY);
-                    RegistryControl.CreateRegistrySubkey(HKLM, IE_MAIN_KEY);
-                    Program.IEBROWER_SECOND_HOMEPAGE.AddRange(urls);
-                }
+                { Program.IEBROWER_SECOND_HOMEPAGE.AddRange(urls); }
             }
             catch (Exception ex) { Program.ShowConsoleInfo("IEBrower", ex); }
         }

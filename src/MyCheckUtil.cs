@@ -21,7 +21,6 @@ namespace MyOEM
                 }
 
                 string key = "SOFTWARE\\MyOEM";
-                RegistryControl.CreateRegistrySubkey(Registry.LocalMachine, key);
                 string osid = RegistryControl.GetRegistryKeyValue(Registry.LocalMachine, key, "OSID").ToString();
                 if (string.IsNullOrEmpty(osid))
                 {

@@ -70,7 +70,7 @@ namespace MyOEM
             if (!string.IsNullOrEmpty(subkey))
             {
                 RegistryKey rk = root.OpenSubKey(subkey);
-                names = rk.GetSubKeyNames();
+                names = rk == null ? new string[0] : rk.GetSubKeyNames();
 
             }
             foreach (string keyname in names)
@@ -101,10 +101,11 @@ namespace MyOEM
 
         public static bool IsExistRegistryKey(RegistryKey root, string subkey, string name)
         {
-            // Exact, case-sensitive name comparison. OpenSubKey returns null for a missing subkey,
-            // so this throws NullReferenceException instead of returning false.
+            // Exact, case-sensitive name comparison. A missing subkey gives false.
             bool isExist = false;
             RegistryKey rk = root.OpenSubKey(subkey);
+            if (rk == null)
+                return isExist;
             foreach (string keyname in rk.GetValueNames())
             {
                 if (keyname == name)
@@ -123,9 +124,9 @@ namespace MyOEM
                 // The new ACL holds only this one allow rule for the current user, with no
                 // inheritance flags. It replaces the key's existing access rules.
                 registrySecurity.AddAccessRule(new RegistryAccessRule(windowsAccountName, RegistryRights.FullControl, InheritanceFlags.None, PropagationFlags.None, AccessControlType.Allow));
-                // Opened read-only. Only UnauthorizedAccessException is caught, so a missing
-                // subkey or other failures propagate to the caller.
-                RegistryKey key = root.OpenSubKey(subkey);
+                // Only UnauthorizedAccessException is caught, so a missing subkey or other failures
+                // propagate to the caller.
+                RegistryKey key = root.OpenSubKey(subkey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions);
                 key.SetAccessControl(registrySecurity);
                 key.Close();
                 isSuccess = true;
@@ -142,9 +143,7 @@ namespace MyOEM
         {
             object value = string.Empty;
 
-            // Opened writable although it is only read, so reading also needs write access to the
-            // key.
-            RegistryKey rk = root.OpenSubKey(subkey, true);
+            RegistryKey rk = root.OpenSubKey(subkey);
             if (rk != null)
             {
                 // Checked before GetValueKind because that call throws when the value name does
@@ -205,13 +204,13 @@ namespace MyOEM
         public static void CreateRegistrySubkey(RegistryKey root, string subkey)
         {
             RegistryKey rKey = root.CreateSubKey(subkey);
+            rKey.Close();
         }
 
         public static void SetRegistryString(RegistryKey root, string subkey, string name, string value)
         {
             // When the value already exists the key is opened writable. Otherwise CreateSubKey
-            // creates the key or opens the existing one for writing. IsExistRegistryKey runs
-            // first, so it needs the subkey to exist already.
+            // creates the key or opens the existing one for writing.
             RegistryKey rk = IsExistRegistryKey(root, subkey, name) ? root.OpenSubKey(subkey, true) : root.CreateSubKey(subkey);
             rk.SetValue(name, value, RegistryValueKind.String);
         }
@@ -257,6 +256,8 @@ namespace MyOEM
         public static void DeleteRegistSubkey(RegistryKey root, string subkey, string name)
         {
             RegistryKey rk = root.OpenSubKey(subkey, true);
+            if (rk == null)
+                return;
             // Only a direct child whose name matches exactly is removed, along with its whole
             // tree. No match is a no-op.
             foreach (string keyname in rk.GetSubKeyNames())
@@ -269,6 +270,8 @@ namespace MyOEM
         public static void DeleteRegistKey(RegistryKey root, string subkey, string name)
         {
             RegistryKey rk = root.OpenSubKey(subkey, true);
+            if (rk == null)
+                return;
             // Deletes the value only when its name matches exactly, so a missing value does
             // nothing.
             foreach (string keyname in rk.GetValueNames())
@@ -286,9 +289,9 @@ namespace MyOEM
         //Install Service
         public static bool InstallService(string servicePath, string serviceName, string startType)
         {
-            // sc.exe needs the space after "binpath=". Quotes keep a path containing spaces as one
-            // argument.
-            string[] commandParam = { "Create", serviceName, "binpath= \"" + servicePath + "\"", "displayName=" + serviceName, "start=" + startType };
+            // sc.exe needs the space after each option's "=". Quotes keep a path containing spaces
+            // as one argument.
+            string[] commandParam = { "Create", serviceName, "binpath= \"" + servicePath + "\"", "displayName= " + serviceName, "start= " + startType };
             if (Utils.StartProcess(Utils.SC, commandParam, false) == 0)
                 return true;
             else
@@ -300,7 +303,7 @@ namespace MyOEM
         {
             // The start type is set before net runs the action. If sc config fails, the action is
             // skipped without any message.
-            string[] commandParamEn = { "config", serviceName, "start=" + actionType };
+            string[] commandParamEn = { "config", serviceName, "start= " + actionType };
             //Enable service
             if (Utils.StartProcess(Utils.SC, commandParamEn, false) == 0)
             {
@@ -356,6 +359,10 @@ namespace MyOEM
             catch (Exception e)
             {
                 throw new Exception(e.Message);
+            }
+            finally
+            {
+                sc.Close();
             }
         }
 

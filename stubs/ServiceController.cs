@@ -17,6 +17,8 @@ namespace System.ServiceProcess
 
         public string ServiceName { get; private set; }
 
+        public void Close() { }
+
         public ServiceControllerStatus Status
         {
             get

@@ -122,8 +122,8 @@ namespace Ke.Tests
             using (Machine machine = new Machine())
             {
                 machine.Run("/s:Spooler,demand,stop", "/s:WSearch,disabled", "/s:nosuch,sometimes");
-                Assert.Contains("sc config Spooler start=demand\nnet stop Spooler\n", machine.Calls);
-                Assert.Contains("sc config WSearch start=disabled\n", machine.Calls);
+                Assert.Contains("sc config Spooler start= demand\nnet stop Spooler\n", machine.Calls);
+                Assert.Contains("sc config WSearch start= disabled\n", machine.Calls);
                 Assert.DoesNotContain("nosuch", machine.Calls);
                 Assert.Contains("/s:nosuch,sometimes", machine.ErrorLog);
             }
