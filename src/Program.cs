@@ -69,7 +69,7 @@ namespace MyOEM
                     continue;
                 }
                 //自定义命令语法
-                if (item.Equals("/ke") || item.Equals("/0514")) { CommandUsage_zh(item); continue; }
+                if (myItem.Equals("/ke") || myItem.Equals("/0514")) { CommandUsage_zh(item); continue; }
                 //OEM定制预装ＯＳ相关信息
                 if (myItem.StartsWith("/i:") || myItem.StartsWith("/csup:")) { Cmd.CreateOSInfo(item); continue; }
                 if (myItem.Equals("/ru")) { Utils.IS_REPLACE_UNATTEND++; continue; }
