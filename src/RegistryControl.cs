@@ -36,11 +36,11 @@ namespace MyOEM
 
         public static void UpdateRegistry()
         {
-            IntPtr result3;
+            IntPtr result;
             // Broadcasts WM_SETTINGCHANGE with "Environment" so top-level windows reread
             // environment settings. SMTO_ABORTIFHUNG with a 200 ms timeout keeps a hung window
             // from blocking this call.
-            SendMessageTimeout(new IntPtr(HWND_BROADCAST), WM_SETTINGCHANGE, IntPtr.Zero, "Environment", SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 200, out result3);
+            SendMessageTimeout(new IntPtr(HWND_BROADCAST), WM_SETTINGCHANGE, IntPtr.Zero, "Environment", SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 200, out result);
         }
 
         public void UpdateRegistry2()
@@ -57,7 +57,7 @@ namespace MyOEM
         {
             // SPIF_SENDWININICHANGE | SPIF_UPDATEINIFILE saves the wallpaper to the user profile
             // and notifies running windows. The return value is ignored, so a failure is silent.
-            int result2 = SystemParametersInfo(SetDesktopWallpaper, 0, path, SendWinIniChange | UpdateIniFile);
+            SystemParametersInfo(SetDesktopWallpaper, 0, path, SendWinIniChange | UpdateIniFile);
         }
 
         public static List<string> ListRegistrySubkey(RegistryKey root, string subkey = null)
@@ -156,7 +156,6 @@ namespace MyOEM
                     case RegistryValueKind.Binary:
                         string binvalue = "";
                         byte[] b = (byte[])rk.GetValue(name);
-                        char[] c = Encoding.ASCII.GetChars(b);
                         foreach (byte bt in b)
                         {
                             // Each byte becomes two lowercase hex digits followed by a comma, e.g.
