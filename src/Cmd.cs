@@ -574,7 +574,7 @@ namespace MyOEM
                 if (prevent < 0) { Invalid("PreventDriversUpdate", item); return; }
                 SetValue(HKLM, WINDOWSUPDATE_KEY, "ExcludeWUDriversInQualityUpdate", prevent);
                 SetValue(HKLM, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\DriverSearching", "SearchOrderConfig", 1 - prevent);
-                new RegistryControl().UpdateRegistry2();
+                new RegistryControl().UpdateGroupPolicy();
             }
             catch (Exception ex) { Program.ShowConsoleInfo("PreventDriversUpdate", ex); }
         }
@@ -610,7 +610,7 @@ namespace MyOEM
                 string key = WINDOWSUPDATE_KEY + "\\AU";
                 SetValue(HKLM, key, "NoAutoUpdate", option == 1 ? 1 : 0);
                 if (option > 1) { SetValue(HKLM, key, "AUOptions", option); }
-                new RegistryControl().UpdateRegistry2();
+                new RegistryControl().UpdateGroupPolicy();
             }
             catch (Exception ex) { Program.ShowConsoleInfo("WindowsUpdate", ex); }
         }

@@ -43,7 +43,7 @@ namespace MyOEM
             SendMessageTimeout(new IntPtr(HWND_BROADCAST), WM_SETTINGCHANGE, IntPtr.Zero, "Environment", SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 200, out result);
         }
 
-        public void UpdateRegistry2()
+        public void UpdateGroupPolicy()
         {
             string[] commandParam = { "/force", "/wait:1" };
             if (Utils.StartProcess(Utils.GPUPDATE, commandParam, false) != 0)
@@ -177,13 +177,13 @@ namespace MyOEM
 
                         break;
                     case RegistryValueKind.MultiString:
-                        string[] muti = (string[])rk.GetValue(name);
-                        for (int i = 0; i < muti.Count<string>(); i++)
+                        string[] multi = (string[])rk.GetValue(name);
+                        for (int i = 0; i < multi.Count<string>(); i++)
                         {
                             // Items are joined with no separator, e.g. {"a","b"} gives "ab".
                             // Because value starts as string.Empty, the += does string
                             // concatenation.
-                            value += muti[i];
+                            value += multi[i];
                         }
                         break;
                     case RegistryValueKind.ExpandString:
@@ -252,7 +252,7 @@ namespace MyOEM
             rk.SetValue(name, value, RegistryValueKind.ExpandString);
         }
 
-        public static void DeleteRegistSubkey(RegistryKey root, string subkey, string name)
+        public static void DeleteRegistrySubkey(RegistryKey root, string subkey, string name)
         {
             RegistryKey rk = root.OpenSubKey(subkey, true);
             if (rk == null)
@@ -266,7 +266,7 @@ namespace MyOEM
             }
         }
 
-        public static void DeleteRegistKey(RegistryKey root, string subkey, string name)
+        public static void DeleteRegistryKey(RegistryKey root, string subkey, string name)
         {
             RegistryKey rk = root.OpenSubKey(subkey, true);
             if (rk == null)
@@ -392,14 +392,14 @@ namespace MyOEM
             List<string> lGUID = new List<string>();
             string val = String.Empty;
 
-            string[] characters = { "/list" };
-            foreach (string tmp in Utils.StartProcess_str(Utils.POWERCFG, characters).Split(new char[] { '\r', '\n' }))
+            string[] commandParam = { "/list" };
+            foreach (string line in Utils.StartProcess_str(Utils.POWERCFG, commandParam).Split(new char[] { '\r', '\n' }))
             {
                 // Only lines containing "GUID", ":" and "(" are kept. The text between the first
                 // ':' and the first '(' is trimmed and taken as the GUID.
-                if (tmp.Contains("GUID") && tmp.Contains(":") && tmp.Contains("("))
+                if (line.Contains("GUID") && line.Contains(":") && line.Contains("("))
                 {
-                    val = tmp.Substring((tmp.IndexOf(":")) + 1, tmp.IndexOf("(") - tmp.IndexOf(":") - 1).Trim();
+                    val = line.Substring((line.IndexOf(":")) + 1, line.IndexOf("(") - line.IndexOf(":") - 1).Trim();
                     lGUID.Add(val);
                 }
             }
@@ -409,8 +409,8 @@ namespace MyOEM
         public string getCurrentPowerScheme()
         {
             string val = String.Empty;
-            string[] characters = { "/getactivescheme" };
-            string result = Utils.StartProcess_str(Utils.POWERCFG, characters);
+            string[] commandParam = { "/getactivescheme" };
+            string result = Utils.StartProcess_str(Utils.POWERCFG, commandParam);
             // The same slice as in listPowerScheme. If the output lacks ':' or '(', this returns
             // an empty string.
             if (result.Contains(":") && result.Contains("("))
@@ -424,9 +424,9 @@ namespace MyOEM
         public bool setCurrentPowerScheme(string guid)
         {
             bool isSuccess = false;
-            string[] characters = { "/setactive", guid };
+            string[] commandParam = { "/setactive", guid };
             // Success means powercfg exited with code 0.
-            if (Utils.StartProcess(Utils.POWERCFG, characters, false) == 0)
+            if (Utils.StartProcess(Utils.POWERCFG, commandParam, false) == 0)
                 isSuccess = true;
 
             return isSuccess;
