@@ -65,15 +65,15 @@ namespace MyOEM
         }
 
         /// <summary>运行 Windows 程序，退出码非 0 时报告</summary>
-        private static void Run(string funtionName, string file, params string[] args)
+        private static void Run(string functionName, string file, params string[] args)
         {
             if (Utils.StartProcess(file, args, false) != 0)
-            { Program.ShowConsoleInfo(funtionName, null, "Fail to run " + file + " " + string.Join(" ", args)); }
+            { Program.ShowConsoleInfo(functionName, null, "Fail to run " + file + " " + string.Join(" ", args)); }
         }
 
-        private static void Invalid(string funtionName, string item)
+        private static void Invalid(string functionName, string item)
         {
-            Program.ShowConsoleInfo(funtionName, null, "Invalid argument: " + item);
+            Program.ShowConsoleInfo(functionName, null, "Invalid argument: " + item);
         }
 
         /// <summary>OEM作者：注册的所有者与组织</summary>
@@ -178,15 +178,15 @@ namespace MyOEM
         }
 
         /// <summary>运行外部程序</summary>
-        public static void RunExtrnalExe(string item)
+        public static void RunExternalExe(string item)
         {
             try
             {
                 string[] values = Values(item);
-                if (values[0].Length == 0) { Invalid("RunExtrnalExe", item); return; }
-                Run("RunExtrnalExe", values[0], values.Skip(1).ToArray());
+                if (values[0].Length == 0) { Invalid("RunExternalExe", item); return; }
+                Run("RunExternalExe", values[0], values.Skip(1).ToArray());
             }
-            catch (Exception ex) { Program.ShowConsoleInfo("RunExtrnalExe", ex); }
+            catch (Exception ex) { Program.ShowConsoleInfo("RunExternalExe", ex); }
         }
 
         /// <summary>显示桌面图标，名称前加 - 为隐藏</summary>
@@ -365,7 +365,7 @@ namespace MyOEM
         }
 
         /// <summary>IE主页 /ieh:，第二主页 /ies:，关闭首次运行向导 /ief</summary>
-        public static void IEBrower(string item)
+        public static void IEBrowser(string item)
         {
             try
             {
@@ -374,29 +374,29 @@ namespace MyOEM
                 if (myItem.Equals("/ief"))
                 { SetValue(HKLM, "SOFTWARE\\Policies\\Microsoft\\Internet Explorer\\Main", "DisableFirstRunCustomize", 1); }
                 else if (urls.Any(url => url.Length == 0) || !(myItem.StartsWith("/ieh:") || myItem.StartsWith("/ies:")))
-                { Invalid("IEBrower", item); }
+                { Invalid("IEBrowser", item); }
                 else if (myItem.StartsWith("/ieh:"))
                 { SetValue(HKCU, IE_MAIN_KEY, "Start Page", Value(item)); }
                 else
-                { Program.IEBROWER_SECOND_HOMEPAGE.AddRange(urls); }
+                { Program.IEBROWSER_SECOND_HOMEPAGE.AddRange(urls); }
             }
-            catch (Exception ex) { Program.ShowConsoleInfo("IEBrower", ex); }
+            catch (Exception ex) { Program.ShowConsoleInfo("IEBrowser", ex); }
         }
 
         /// <summary>Edge浏览器主页与启动页</summary>
-        public static void EdgeBrower(string item)
+        public static void EdgeBrowser(string item)
         {
             try
             {
                 string[] urls = Values(item);
-                if (urls.Any(url => url.Length == 0)) { Invalid("EdgeBrower", item); return; }
+                if (urls.Any(url => url.Length == 0)) { Invalid("EdgeBrowser", item); return; }
                 string key = "SOFTWARE\\Policies\\Microsoft\\Edge";
                 SetValue(HKLM, key, "HomepageLocation", urls[0]);
                 SetValue(HKLM, key, "RestoreOnStartup", 4);
                 for (int i = 0; i < urls.Length; i++)
                 { SetValue(HKLM, key + "\\RestoreOnStartupURLs", (i + 1).ToString(), urls[i]); }
             }
-            catch (Exception ex) { Program.ShowConsoleInfo("EdgeBrower", ex); }
+            catch (Exception ex) { Program.ShowConsoleInfo("EdgeBrowser", ex); }
         }
 
         /// <summary>启用或禁用网络设备</summary>
@@ -412,14 +412,14 @@ namespace MyOEM
         }
 
         /// <summary>应用商店 OEM 名称</summary>
-        public static void OemStroeName(string item)
+        public static void OemStoreName(string item)
         {
             try
             {
-                if (Value(item).Length == 0) { Invalid("OemStroeName", item); return; }
+                if (Value(item).Length == 0) { Invalid("OemStoreName", item); return; }
                 SetValue(HKLM, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Store", "OEMID", Value(item));
             }
-            catch (Exception ex) { Program.ShowConsoleInfo("OemStroeName", ex); }
+            catch (Exception ex) { Program.ShowConsoleInfo("OemStoreName", ex); }
         }
 
         /// <summary>替换驱动 INF 文件中的设备ID，保持原编码</summary>

@@ -24,7 +24,7 @@ namespace MyOEM
         /// <summary>
         /// 新建桌面ＩＥ的二个主页集合
         /// </summary>
-        public static List<string> IEBROWER_SECOND_HOMEPAGE = new List<string>();
+        public static List<string> IEBROWSER_SECOND_HOMEPAGE = new List<string>();
 
 
         [STAThread]
@@ -49,7 +49,7 @@ namespace MyOEM
                     if (args[0].ToLower().Equals("/pic"))
                     { Cmd.ScreenShot(args[0]); return; }
                     if (args[0].ToLower().StartsWith("/run:"))
-                    { Cmd.RunExtrnalExe(args[0]); }
+                    { Cmd.RunExternalExe(args[0]); }
                     return;
                 }
             }
@@ -104,7 +104,7 @@ namespace MyOEM
             {
                 // Secondary start pages are collected by earlier arguments and written once here,
                 // after every argument has been handled; an empty list writes nothing.
-                if (IEBROWER_SECOND_HOMEPAGE.Count > 0)
+                if (IEBROWSER_SECOND_HOMEPAGE.Count > 0)
                 {
                     //当前用户
                     string KEY_HOME_AND_PATH = "SOFTWARE\\\\Microsoft\\\\Internet Explorer\\\\Main";
@@ -112,15 +112,15 @@ namespace MyOEM
                     string L_KEY_RUNONCE_PATH = "SOFTWARE\\\\Microsoft\\\\Windows\\\\CurrentVersion\\\\RunOnce";
                     // The same list goes to the current user's start pages and to the machine-wide
                     // default secondary page.
-                    RegistryControl.SetRegistryMString(Registry.CurrentUser, KEY_HOME_AND_PATH, "Secondary Start Pages", IEBROWER_SECOND_HOMEPAGE.ToArray());
-                    RegistryControl.SetRegistryMString(Registry.LocalMachine, KEY_HOME_AND_PATH, "Default_Secondary_Page_URL", IEBROWER_SECOND_HOMEPAGE.ToArray());
+                    RegistryControl.SetRegistryMString(Registry.CurrentUser, KEY_HOME_AND_PATH, "Secondary Start Pages", IEBROWSER_SECOND_HOMEPAGE.ToArray());
+                    RegistryControl.SetRegistryMString(Registry.LocalMachine, KEY_HOME_AND_PATH, "Default_Secondary_Page_URL", IEBROWSER_SECOND_HOMEPAGE.ToArray());
                     Thread.Sleep(500);
                     //try again
                     if (!RegistryControl.IsExistRegistryKey(Registry.CurrentUser, KEY_HOME_AND_PATH, "Secondary Start Pages"))
                     {
                         // If the value is still absent after a short wait, the write is tried once
                         // more.
-                        RegistryControl.SetRegistryMString(Registry.CurrentUser, KEY_HOME_AND_PATH, "Secondary Start Pages", IEBROWER_SECOND_HOMEPAGE.ToArray());
+                        RegistryControl.SetRegistryMString(Registry.CurrentUser, KEY_HOME_AND_PATH, "Secondary Start Pages", IEBROWSER_SECOND_HOMEPAGE.ToArray());
                     }
                     Thread.Sleep(500);
                     //self created
@@ -130,13 +130,13 @@ namespace MyOEM
                         // written at the next logon instead of now.
                         string items = string.Empty;
                         string cmdPath = "cmd.exe /c reg add \"HKCU\\SOFTWARE\\Microsoft\\Internet Explorer\\Main\" /v \"Secondary Start Pages\" /t REG_MULTI_SZ /d ";
-                        for (int i = 0; i < IEBROWER_SECOND_HOMEPAGE.Count; i++)
+                        for (int i = 0; i < IEBROWSER_SECOND_HOMEPAGE.Count; i++)
                         {
                             // Empty entries are skipped and double quotes stripped, since each
                             // page is placed inside one quoted /d argument with a literal \0 after
                             // it. For pages "a" and "b" the data becomes "a\0b\0".
-                            if (IEBROWER_SECOND_HOMEPAGE[i].Length > 0)
-                            { items += IEBROWER_SECOND_HOMEPAGE[i].Replace("\"", "") + "\\0"; }
+                            if (IEBROWSER_SECOND_HOMEPAGE[i].Length > 0)
+                            { items += IEBROWSER_SECOND_HOMEPAGE[i].Replace("\"", "") + "\\0"; }
                         }
                         RegistryControl.SetRegistryString(Registry.LocalMachine, L_KEY_RUNONCE_PATH, "Secondary_Start_Pages", cmdPath + "\"" + items + "\"" + " /f");
                     }
@@ -246,10 +246,10 @@ namespace MyOEM
 
 
             //IE浏览器主页
-            if (myItem.StartsWith("/ieh:") || myItem.StartsWith("/ies") || myItem.StartsWith("/ief")) { Cmd.IEBrower(item); return; }
+            if (myItem.StartsWith("/ieh:") || myItem.StartsWith("/ies") || myItem.StartsWith("/ief")) { Cmd.IEBrowser(item); return; }
 
             //Edge浏览器主页
-            if (myItem.StartsWith("/edge:")) { Cmd.EdgeBrower(item); return; }
+            if (myItem.StartsWith("/edge:")) { Cmd.EdgeBrowser(item); return; }
 
 
             //网络设备
@@ -258,7 +258,7 @@ namespace MyOEM
 
 
             //更新OEM信息提供商名称
-            if (myItem.StartsWith("/n:")) { Cmd.OemStroeName(item); return; }
+            if (myItem.StartsWith("/n:")) { Cmd.OemStoreName(item); return; }
 
             ///异常Device ID 容错
             if (myItem.StartsWith("/cod:")) { Cmd.ModifyDriverConfigFile(item); return; }
@@ -356,10 +356,10 @@ namespace MyOEM
         /// <summary>
         /// 在Console窗体显示错误文本
         /// </summary>
-        /// <param name="funtionName"></param>
+        /// <param name="functionName"></param>
         /// <param name="ex"></param>
         /// <param name="errorStr"></param>
-        public static void ShowConsoleInfo(string funtionName, Exception ex, string errorStr = null)
+        public static void ShowConsoleInfo(string functionName, Exception ex, string errorStr = null)
         {
             Console.WriteLine(" ");
             Console.ForegroundColor = ConsoleColor.Red;
@@ -367,7 +367,7 @@ namespace MyOEM
             // appended to MyOEMError.log in the current directory.
             if (string.IsNullOrEmpty(errorStr))
             {
-                Console.WriteLine(funtionName + " >>> " + ex.Message);
+                Console.WriteLine(functionName + " >>> " + ex.Message);
                 // The pause leaves the red message readable before the tool moves on or exits.
                 Thread.Sleep(3000);
             }
@@ -382,8 +382,8 @@ namespace MyOEM
                 try
                 {
                     if (File.Exists(logerrorPath))
-                    { using (StreamWriter appender = File.AppendText(logerrorPath)) { appender.WriteLine(funtionName + " >>> " + errorStr); } }
-                    else { StreamWriter writer = new StreamWriter(logerrorPath); writer.WriteLine(funtionName + " >>> " + errorStr); writer.Flush(); writer.Close(); }
+                    { using (StreamWriter appender = File.AppendText(logerrorPath)) { appender.WriteLine(functionName + " >>> " + errorStr); } }
+                    else { StreamWriter writer = new StreamWriter(logerrorPath); writer.WriteLine(functionName + " >>> " + errorStr); writer.Flush(); writer.Close(); }
                 }
                 catch { }
                 Thread.Sleep(2000);
