@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Security.AccessControl;
 using System.IO;
-using System.Text;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
